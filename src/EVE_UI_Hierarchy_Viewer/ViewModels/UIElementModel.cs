@@ -1,0 +1,33 @@
+using EVE_Master.Core.Reader;
+using Sanderling;
+using System.Drawing;
+
+namespace EVE_UI_Hierarchy_Viewer.ViewModels
+{
+    /// <summary>
+    /// Flat, read-only view of one tree node for display; a null node yields empty strings and an
+    /// empty rectangle rather than failing.
+    /// </summary>
+    public class UIElementModel
+    {
+        public int Index { get; private set; }
+        public string Name { get; private set; }
+        public string Type { get; private set; }
+        public string Text { get; private set; }
+        public string Hint { get; private set; }
+        public Rectangle Rectangle { get; private set; }
+
+        /// <summary>
+        /// The index is stored as given and not checked against anything.
+        /// </summary>
+        public UIElementModel(UITreeNode? uITreeNode, int index)
+        {
+            this.Index = index;
+            this.Name = uITreeNode?.GetName() ?? "";
+            this.Type = uITreeNode?.GetObjectType() ?? "";
+            this.Text = uITreeNode?.GetText() ?? "";
+            this.Hint = uITreeNode?.GetHint() ?? "";
+            this.Rectangle = uITreeNode?.GetRectangle() ?? new Rectangle();
+        }
+    }
+}
