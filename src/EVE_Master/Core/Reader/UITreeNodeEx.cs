@@ -383,17 +383,16 @@ public static class UITreeNodeEx
     public static bool IsMatchProperty(this Sanderling.UITreeNode root, string propertyRequest)
     {
         var eqIndex = propertyRequest.IndexOf("=");
-        // The "=" must not be the first character, and at least two characters must follow it.
-        // "_name=ab" is tested, while "_name=a" always returns false. Splitting happens at the
-        // first "=" only.
-        if (eqIndex > 0 && eqIndex < propertyRequest.Length - 2)
+        // The "=" must not be the first character, and a value must follow it, so "_name=a" is
+        // tested. Splitting happens at the first "=" only.
+        if (eqIndex > 0 && eqIndex < propertyRequest.Length - 1)
         {
             var path = propertyRequest.Substring(0, eqIndex);
             var value = propertyRequest.Substring(eqIndex + 1);
 
             // A value wrapped as "@v@" is a case-insensitive substring test. Otherwise the
             // comparison is exact and case-sensitive.
-            if (value.StartsWith("@") && value.EndsWith("@"))
+            if (value.Length > 1 && value.StartsWith("@") && value.EndsWith("@"))
             {
                 value = value.Substring(1, value.Length - 2);
                 return root.GetDictValue(path)?.ToLower()?.Contains(value.ToLower()) ?? false;
