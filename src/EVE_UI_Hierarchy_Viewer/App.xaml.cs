@@ -8,6 +8,8 @@ namespace EVE_UI_Hierarchy_Viewer;
 
 public partial class App : Application
 {
+    private Window? window;
+
     // https://docs.microsoft.com/windows/apps/develop/unpackaged/support-in-unpackaged-apps
     public App()
     {
@@ -15,6 +17,13 @@ public partial class App : Application
 
         // Registers the view model as a singleton so that MainWindow, which resolves it through
         // Ioc.Default, gets the one shared instance.
-        Ioc.Default.ConfigureServices(new ServiceCollection().AddSingleton<HierarchyViewerViewModel>().BuildServiceProvider());
+        // Each click finder window gets a new, empty ClickFinderViewModel.
+        Ioc.Default.ConfigureServices(new ServiceCollection().AddSingleton<HierarchyViewerViewModel>().AddTransient<ClickFinderViewModel>().BuildServiceProvider());
+    }
+
+    protected override void OnLaunched(LaunchActivatedEventArgs args)
+    {
+        window = new MainWindow();
+        window.Activate();
     }
 }
