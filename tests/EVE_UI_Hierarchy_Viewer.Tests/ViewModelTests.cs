@@ -76,7 +76,7 @@ public class ViewModelTests
         Assert.Equal(new Size(400, 200), clickFinder.ScreenshotSize);
 
         var (x, y) = (65.0, 30.0);
-        var hits = clickFinder.Root.FindDeepAllAsList(ui => ui.GetRectangle().Value is var by && by.X < x && by.Y < y && by.X + by.Width > x && by.Y + by.Height > y)!;
+        var hits = clickFinder.Root!.FindDeepAllAsList(ui => ui.GetRectangle().Value is var by && by.X < x && by.Y < y && by.X + by.Width > x && by.Y + by.Height > y)!;
         var deepest = hits.OrderByDescending(hit => hit.Depth).First().Node;
         Assert.Equal(4, hits.Count);
         var path = deepest.GetHierarchy().GetPath()!;
