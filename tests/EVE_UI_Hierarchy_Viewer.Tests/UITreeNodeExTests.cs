@@ -20,6 +20,8 @@ public class UITreeNodeExTests
     [InlineData("/->$Button$", 2ul)]
     [InlineData("/-->$Icon$", 5ul)]
     [InlineData("/-->$Icon$/<-", 4ul)]
+    [InlineData("Overview/<-", null)]
+    [InlineData("/<-", null)]
     [InlineData("/Missing", null)]
     [InlineData("/Overview/[7]", null)]
     [InlineData("/-->#Nowhere#", null)]
@@ -116,6 +118,8 @@ public class UITreeNodeExTests
         var path = icon.GetHierarchy().GetPath()!;
         Assert.Equal("Desktop/Overview/[1]/[0]", path);
         Assert.Same(icon, root.GetChildByPath(path.Substring("Desktop".Length)));
+        root.dictEntriesOfInterest = root.dictEntriesOfInterest!.SetItem("_name", "");
+        Assert.Equal("/Overview/[1]/[0]", icon.GetHierarchy().GetPath());
 
         var chain = new List<Sanderling.UITreeNode> { root };
         Assert.Equal([1ul, 6ul], chain.AddNode(root.children![1])!.Select(x => x.GetObjectAddress()));

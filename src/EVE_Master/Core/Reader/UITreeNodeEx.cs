@@ -302,9 +302,12 @@ public static class UITreeNodeEx
             buffUIRequest += $"{RequestDelimiter}{request}";
 
             // "<-" removes the last chained node and continues from the one before it. It is
-            // cached under the same prefix key as any other step.
+            // cached under the same prefix key as any other step. With fewer than two chained
+            // nodes there is none to continue from, and the result is null.
             if (request == "<-") //  return to parent
             {
+                if (hierarchyChain.Count < 2)
+                    return null;
                 hierarchyChain.RemoveAt(hierarchyChain.Count - 1);
                 currentNode = hierarchyChain.Last();
             }
@@ -464,7 +467,7 @@ public static class UITreeNodeEx
 
     public static Sanderling.UITreeNode? GetChildByIndex(this Sanderling.UITreeNode? root, int index)
     {
-        if (root?.children != null && root.children.Length > index)
+        if (root?.children != null && index >= 0 && root.children.Length > index)
         {
             return root.children[index];
         }
@@ -570,9 +573,10 @@ public static class UITreeNodeEx
     /// <summary>
     /// Each segment is the node's name, unless the name is empty or a sibling shares it. In that
     /// case it becomes "[index]". For example, the second of two siblings named "item" becomes
-    /// "[1]", which FindByPathHierarchy reads back as an index.
+    /// "[1]", which FindByPathHierarchy reads back as an index. A node without a parent keeps its
+    /// name, so an unnamed root gives an empty first segment, which is read back as the root.
     /// </summary>
-    public static string? GetPath(this List<Sanderling.UITreeNode>? treeNodes) => string.Join("/", (treeNodes?.Select(x => x == null ? null : x.parent?.children?.Sum(c => c.GetName() == x.GetName() ? 1 : 0) > 1 || string.IsNullOrEmpty(x.GetName()) ? $"[{Array.IndexOf(x.parent.children, x)}]" : x.GetName())));
+    public static string? GetPath(this List<Sanderling.UITreeNode>? treeNodes) => string.Join("/", (treeNodes?.Select(x => x == null ? null : x.parent != null && (x.parent.children?.Sum(c => c.GetName() == x.GetName() ? 1 : 0) > 1 || string.IsNullOrEmpty(x.GetName())) ? $"[{Array.IndexOf(x.parent.children, x)}]" : x.GetName())));
 
     /// <summary>
     /// A copy is made before appending, so the caller's list is unchanged.
@@ -582,7 +586,7 @@ public static class UITreeNodeEx
     /// <summary>
     /// Returns null when the index is out of range or the child slot is null.
     /// </summary>
-    public static List<Sanderling.UITreeNode>? AddChildByIndex(this List<Sanderling.UITreeNode>? treeNodes, int index) => treeNodes?.Last()?.children is var ch && ch != null && ch.Length > index && ch[index] is var chN && chN != null ? treeNodes?.Append(chN).ToList() : null;
+    public static List<Sanderling.UITreeNode>? AddChildByIndex(this List<Sanderling.UITreeNode>? treeNodes, int index) => treeNodes?.Last()?.children is var ch && ch != null && index >= 0 && ch.Length > index && ch[index] is var chN && chN != null ? treeNodes?.Append(chN).ToList() : null;
 
     public static List<Sanderling.UITreeNode>? AddChildByName(this List<Sanderling.UITreeNode>? treeNodes, string name) => treeNodes?.Last().GetChildByName(name) is var ch && ch != null ? treeNodes?.Append(ch).ToList() : null;
 
