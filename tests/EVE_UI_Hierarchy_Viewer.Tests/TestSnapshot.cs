@@ -47,7 +47,6 @@ static class TestSnapshot
     public static Snapshot Load(string json = Json, int width = 200, int height = 100)
     {
         var folder = Directory.CreateTempSubdirectory().FullName;
-        File.WriteAllText(Path.Combine(folder, "snap.json"), json);
         // A PNG's signature and IHDR chunk start, the width and height big-endian.
         var png = new byte[24];
         new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(png, 0);
@@ -61,7 +60,7 @@ static class TestSnapshot
         return new Snapshot
         {
             Name = "snap",
-            Root = (UITreeNode?)addParents.Invoke(null, [JsonConvert.DeserializeObject<UITreeNode>(File.ReadAllText(Path.Combine(folder, "snap.json")), serializerSettings)]),
+            Root = (UITreeNode?)addParents.Invoke(null, [JsonConvert.DeserializeObject<UITreeNode>(json, serializerSettings)]),
             Screenshot = Path.Combine(folder, "snap.png"),
         };
     }
