@@ -295,7 +295,6 @@ public static class UITreeNodeEx
         }
         var subCache = cache[root];
 
-        var u = 0;
         var buffUIRequest = "";
         foreach (var request in listPathRoot)
         {
@@ -347,8 +346,6 @@ public static class UITreeNodeEx
                 hierarchyChain.Add(currentNode);
                 subCache[buffUIRequest] = [currentNode];
             }
-
-            u++;
         }
         return hierarchyChain;
     }
