@@ -109,17 +109,17 @@ namespace EVE_UI_Hierarchy_Viewer {
             // Keeps only elements whose rectangle strictly contains the point, so a click exactly
             // on an edge does not count.
             var hits = ViewModel.Root.FindDeepAllAsList(
-                ui => ui.GetRectangle().Value is var by &&
-                      by.X < x && by.Y < y &&
-                      by.X + by.Width > x && by.Y + by.Height > y);
-            // Sorts by the second tuple value in descending order, with ties broken by path in
+                ui => ui.GetRectangle().Value is var bounds &&
+                      bounds.X < x && bounds.Y < y &&
+                      bounds.X + bounds.Width > x && bounds.Y + bounds.Height > y);
+            // Sorts by depth in descending order, with ties broken by path in
             // descending order. The first entry becomes the default selection.
             hits.Sort((l, r) =>
-                r.Item2.CompareTo(l.Item2) != 0
-                    ? r.Item2.CompareTo(l.Item2)
-                    : r.Item1.GetHierarchy().GetPath().CompareTo(l.Item1.GetHierarchy().GetPath()));
+                r.Depth.CompareTo(l.Depth) != 0
+                    ? r.Depth.CompareTo(l.Depth)
+                    : r.Node.GetHierarchy().GetPath().CompareTo(l.Node.GetHierarchy().GetPath()));
 
-            foreach (var item in hits.Select(ui => ui.Item1).Select(ui => new ClickFinderUIRequest(ui.GetHierarchy().GetPath(), ui.GetRectangle().Value)).ToList()) {
+            foreach (var item in hits.Select(ui => ui.Node).Select(ui => new ClickFinderUIRequest(ui.GetHierarchy().GetPath(), ui.GetRectangle().Value)).ToList()) {
                 ViewModel.Elements.Add(item);
             }
 
