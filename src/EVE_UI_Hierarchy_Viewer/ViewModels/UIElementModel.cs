@@ -20,14 +20,14 @@ namespace EVE_UI_Hierarchy_Viewer.ViewModels
         /// <summary>
         /// The index is stored as given and not checked against anything.
         /// </summary>
-        public UIElementModel(UITreeNode? uITreeNode, int index)
+        public UIElementModel(UITreeNode? uiTreeNode, int index)
         {
             this.Index = index;
-            this.Name = uITreeNode?.GetName() ?? "";
-            this.Type = uITreeNode?.GetObjectType() ?? "";
-            this.Text = uITreeNode?.GetText() ?? "";
-            this.Hint = uITreeNode?.GetHint() ?? "";
-            this.Rectangle = uITreeNode?.GetRectangle() ?? new Rectangle();
+            this.Name = uiTreeNode?.GetName() ?? "";
+            this.Type = uiTreeNode?.GetObjectType() ?? "";
+            this.Text = uiTreeNode?.GetText() ?? "";
+            this.Hint = uiTreeNode?.GetHint() ?? "";
+            this.Rectangle = uiTreeNode?.GetRectangle() ?? new Rectangle();
         }
     }
 }

@@ -44,11 +44,11 @@ namespace EVE_UI_Hierarchy_Viewer.ViewModels
             var list = new List<UIEntry>();
             foreach (var entry in dictEntriesOfInterest)
             {
-                var uIEntry = new UIEntry(entry.Key, entry.Value, path);
-                list.Add(uIEntry);
-                if (uIEntry.HasChildren && entry.Value is ImmutableDictionary<string, object> dict)
+                var uiEntry = new UIEntry(entry.Key, entry.Value, path);
+                list.Add(uiEntry);
+                if (uiEntry.HasChildren && entry.Value is ImmutableDictionary<string, object> dict)
                 {
-                    list.AddRange(Create(dict, uIEntry.Path));
+                    list.AddRange(Create(dict, uiEntry.Path));
                 }
             }
 
