@@ -591,18 +591,18 @@ public static class UITreeNodeEx
     /// Skip(1) assumes the chain starts with the last node. That holds only when the path begins
     /// with "/" or with a segment matching that node.
     /// </summary>
-    public static List<Sanderling.UITreeNode>? AddChildrenByPath(this List<Sanderling.UITreeNode>? treeNodes, string path) => treeNodes?.Last().FindByPathHierarchy(path)?.Skip(1) is { } ch && ch != null && ch.Any(x => x == null) == false && ch.Count() > 0 ? treeNodes?.Concat(ch).ToList() : null;
+    public static List<Sanderling.UITreeNode>? AddChildrenByPath(this List<Sanderling.UITreeNode>? treeNodes, string path) => treeNodes?.Last().FindByPathHierarchy(path)?.Skip(1) is { } ch && ch.Any(x => x == null) == false && ch.Count() > 0 ? treeNodes?.Concat(ch).ToList() : null;
 
     /// <summary>
     /// The found chain starts with the last node, so it is dropped. A match on that node alone
     /// leaves nothing to add, and the result is null.
     /// </summary>
-    public static List<Sanderling.UITreeNode>? AddChildrenByFindName(this List<Sanderling.UITreeNode>? treeNodes, string name) => treeNodes?.Last().FindByNameHierarchy(name)?.Skip(1) is { } ch && ch != null && ch.Any(x => x == null) == false && ch.Count() > 0 ? treeNodes?.Concat(ch).ToList() : null;
+    public static List<Sanderling.UITreeNode>? AddChildrenByFindName(this List<Sanderling.UITreeNode>? treeNodes, string name) => treeNodes?.Last().FindByNameHierarchy(name)?.Skip(1) is { } ch && ch.Any(x => x == null) == false && ch.Count() > 0 ? treeNodes?.Concat(ch).ToList() : null;
 
     /// <summary>
     /// Returns "NOT FOUND" when the list is null or none of its nodes yields a rectangle.
     /// </summary>
-    public static string PrettyString(this List<Sanderling.UITreeNode> ui) => ui?.GetRectangle() is { } r && r != null ? $"Type=<b>{ui.Last().GetObjectType()}</b>\n" +
+    public static string PrettyString(this List<Sanderling.UITreeNode> ui) => ui?.GetRectangle() is { } r ? $"Type=<b>{ui.Last().GetObjectType()}</b>\n" +
         $"Name=<b>{ui.Last().GetName()}</b>\n" +
         $"X=<b>{r.X}</b>\n" +
         $"Y=<b>{r.Y}</b>\n" +
